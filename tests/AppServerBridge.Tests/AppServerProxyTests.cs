@@ -67,22 +67,6 @@ namespace AppServerBridge.Tests {
             return tabla;
         }
         
-        private static string Salida(Action accion)
-        {
-            TextWriter consola = Console.Out;
-            StringWriter salida = new StringWriter();
-            Console.SetOut(salida);
-            try
-            {
-                accion();
-            }
-            finally
-            {
-                Console.SetOut(consola);
-            }
-            return salida.ToString();
-        }
-        
         [Fact]
         public void Set_Appserver_SinServidorDaElErrorDeConexion()
         {
@@ -208,12 +192,19 @@ namespace AppServerBridge.Tests {
         [Fact]
         public void AsignaEmpresa_YActualizarSalidas_LleganAlServidor()
         {
-            string salida = Salida(() =>
+            TextWriter consola = Console.Out;
+            StringWriter salida = new StringWriter();
+            Console.SetOut(salida);
+            try
             {
                 this.proxy.AsignaEmpresa(new object[] { "01" });
                 this.proxy.ActualizarSalidas("NOM001");
-            });
-            Assert.Contains("ana (01) salió del programa NOM001", salida);
+            }
+            finally
+            {
+                Console.SetOut(consola);
+            }
+            Assert.Contains("ana (01) salió del programa NOM001", salida.ToString());
         }
         
         [Fact]
