@@ -272,13 +272,13 @@ namespace AppServerBridge {
             {
                 p_data_out = (object)0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (System.TimeoutException ex)
             {
                 p_data_out = (object)0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (Exception ex)
             {

@@ -32,7 +32,7 @@ namespace AppServer {
                 conexion.Open();
             }
             ServiceHost host = new ServiceHost(typeof(ServidorKactus));
-            host.AddServiceEndpoint(typeof(IAppServerService), new NetTcpBinding(SecurityMode.None), "net.tcp://" + servidor + "/" + servicio);
+            host.AddServiceEndpoint(typeof(IAppServerService), new NetTcpBinding(SecurityMode.Transport), "net.tcp://" + servidor + "/" + servicio);
             host.Open();
             return host;
         }

@@ -82,6 +82,10 @@ namespace AppServerBridge.Tests {
             Assert.Contains("obligatorios", error);
             Assert.Equal(0, this.proxy.ProgramLogin(new object[] { "ana", "secreto" }, out datos, out error));
             Assert.Equal("ana", ((object[])datos)[0]);
+            host.Abort();
+            host = ServidorKactus.Abrir(Servidor, Servicio, ":memory:");
+            Assert.Equal(1, this.proxy.ProgramLogin(new object[] { "ana", "secreto" }, out datos, out error));
+            Assert.NotEmpty(error);
         }
         
         [Fact]
