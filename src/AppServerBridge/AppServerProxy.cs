@@ -12,8 +12,8 @@ namespace AppServerBridge {
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_servidor;
+        private string g_servicio;
         
         private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
@@ -24,7 +24,7 @@ namespace AppServerBridge {
         
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_servidor, g_servicio);
             if ((this.ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1))
             {
                 throw new System.Runtime.InteropServices.COMException(g_Txterror);
@@ -243,11 +243,11 @@ namespace AppServerBridge {
             }
         }
         
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string servidor, string servicio)
         {
-            this.g_valueA = valueA;
-            this.g_valueB = valueB;
-            this.com = new KactusDiscovery.ServiceWrapper<AppServerBridge.ServiceReference.IAppServerService>(valueA, valueB).Channel;
+            this.g_servidor = servidor;
+            this.g_servicio = servicio;
+            this.com = new KactusDiscovery.ServiceWrapper<AppServerBridge.ServiceReference.IAppServerService>(servidor, servicio).Channel;
         }
         
         public int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError)

@@ -5,7 +5,7 @@ namespace AppServerBridge {
     [System.Runtime.InteropServices.ComVisibleAttribute(true)]
     public interface IAppServerProxy {
         
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string servidor, string servicio);
         
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         
