@@ -51,24 +51,24 @@ namespace AppServerBridge {
             catch (System.ServiceModel.CommunicationException)
             {
                 this.InicializaServer();
-                object returnValue2 = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (returnValue2 == null)
+                object returnValue = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                if (returnValue == null)
                 {
                     return DBNull.Value;
                 }
 
-                return returnValue2;
+                return returnValue;
             }
             catch (System.TimeoutException)
             {
                 this.InicializaServer();
-                object returnValue3 = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (returnValue3 == null)
+                object returnValue = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                if (returnValue == null)
                 {
                     return DBNull.Value;
                 }
 
-                return returnValue3;
+                return returnValue;
             }
             catch (Exception ex)
             {
@@ -101,16 +101,16 @@ namespace AppServerBridge {
             catch (System.ServiceModel.CommunicationException)
             {
                 this.InicializaServer();
-                object returnValue2 = this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref _Params, ref OwnerData);
+                object returnValue = this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref _Params, ref OwnerData);
                 Params = "";
-                return returnValue2;
+                return returnValue;
             }
             catch (System.TimeoutException)
             {
                 this.InicializaServer();
-                object returnValue3 = this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref _Params, ref OwnerData);
+                object returnValue = this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref _Params, ref OwnerData);
                 Params = "";
-                return returnValue3;
+                return returnValue;
             }
             catch (Exception ex)
             {
