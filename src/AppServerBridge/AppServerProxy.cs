@@ -255,10 +255,9 @@ namespace AppServerBridge {
             try
             {
                 this.g_data_in = p_data_in;
-                object[] p_data_in_param = ((object[])(p_data_in));
                 object[] p_data_out_param;
 
-                int returnValue = this.com.ProgramLogin(p_data_in_param, out p_data_out_param, out p_txtError);
+                int returnValue = this.com.ProgramLogin((object[])p_data_in, out p_data_out_param, out p_txtError);
                 p_data_out = p_data_out_param;
 
                 return returnValue;
@@ -270,13 +269,13 @@ namespace AppServerBridge {
             }
             catch (System.ServiceModel.CommunicationException ex)
             {
-                p_data_out = (object)0;
+                p_data_out = 0;
                 p_txtError = ex.Message;
                 return 1;
             }
             catch (System.TimeoutException ex)
             {
-                p_data_out = (object)0;
+                p_data_out = 0;
                 p_txtError = ex.Message;
                 return 1;
             }
@@ -376,9 +375,8 @@ namespace AppServerBridge {
         {
             try
             {
-                object[] _pArrPrograma = ((object[])(pArrPrograma));
                 object[] _pDataOUT;
-                com.BuscarPathProgramaArreglo(_pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out _pDataOUT);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out _pDataOUT);
                 pDataOUT = _pDataOUT;
             }
             catch (System.ServiceModel.FaultException ex)
@@ -403,9 +401,7 @@ namespace AppServerBridge {
         {
             try
             {
-                object[] _pDataIN = ((object[])(pDataIN));
-                int returnValue = com.GenerarRMT(_pDataIN);
-                return returnValue;
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (System.ServiceModel.FaultException ex)
             {
@@ -429,8 +425,7 @@ namespace AppServerBridge {
         {
             try
             {
-                object[] _pDataIN = ((object[])(pDataIN));
-                com.AsignaEmpresa(_pDataIN);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (System.ServiceModel.FaultException ex)
             {
@@ -454,9 +449,8 @@ namespace AppServerBridge {
         {
             try
             {
-                object[] _pDataIN = ((object[])(pDataIN));
                 object[] _pDataOUT;
-                int returnValue = com.EjecutarSQL(_pDataIN, out _pDataOUT, out pStError);
+                int returnValue = com.EjecutarSQL((object[])pDataIN, out _pDataOUT, out pStError);
                 pDataOUT = _pDataOUT;
                 return returnValue;
             }
@@ -467,18 +461,16 @@ namespace AppServerBridge {
             catch (System.ServiceModel.CommunicationException)
             {
                 this.InicializaServer();
-                object[] _pDataIN = ((object[])(pDataIN));
                 object[] _pDataOUT;
-                int returnValue = com.EjecutarSQL(_pDataIN, out _pDataOUT, out pStError);
+                int returnValue = com.EjecutarSQL((object[])pDataIN, out _pDataOUT, out pStError);
                 pDataOUT = _pDataOUT;
                 return returnValue;
             }
             catch (System.TimeoutException)
             {
                 this.InicializaServer();
-                object[] _pDataIN = ((object[])(pDataIN));
                 object[] _pDataOUT;
-                int returnValue = com.EjecutarSQL(_pDataIN, out _pDataOUT, out pStError);
+                int returnValue = com.EjecutarSQL((object[])pDataIN, out _pDataOUT, out pStError);
                 pDataOUT = _pDataOUT;
                 return returnValue;
             }
