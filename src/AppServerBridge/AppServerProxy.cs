@@ -25,7 +25,7 @@ namespace AppServerBridge {
         private void InicializaServer()
         {
             Set_Appserver(g_servidor, g_servicio);
-            if ((this.ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1))
+            if (this.ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
                 throw new System.Runtime.InteropServices.COMException(g_Txterror);
             }
